@@ -3,6 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using LitJson;
 
+// 工事中の状態
+public enum MaintenanceStatus {
+	NONE,
+}
+
 // エラーコンテナ
 public class ConnectContainer{
 	public WWW			www;					// wWWクラス
