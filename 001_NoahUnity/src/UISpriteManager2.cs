@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using prime31.UIToolkit;
+using PeltaTec.UIToolkit;
 
 
 /// <summary>

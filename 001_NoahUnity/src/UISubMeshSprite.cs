@@ -1,5 +1,5 @@
 using UnityEngine;
-using prime31.UIToolkit;
+using PeltaTec.UIToolkit;
 
 
 public class UISubMeshSprite : UISprite
