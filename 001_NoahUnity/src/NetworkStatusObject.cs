@@ -1,6 +1,14 @@
 using UnityEngine;
 using System.Collections;
 
+public enum ReachabilityStatus {
+	NotReachable = 0,
+	ReachableViaWiFi = 1,
+	ReachableViaWWAN = 3,
+}
+
+public delegate void ReachabilityErrorCallback();
+
 public class NetworkStatusObject : MonoBehaviour {
 
 	//	外部情報

@@ -11,6 +11,13 @@ public enum PLATFORM_PROGRESS_INDEX{
 	MAX,
 }
 
+public enum PLATFORM_DIALOG_STATUS{
+	INIT,
+	OPEN,
+	BUTTON1,
+	BUTTON2,
+}
+
 public delegate void BackButtonCallback();
 public delegate void FadeCallback(float alpha);
 public delegate void DialogCallback(PLATFORM_DIALOG_STATUS stat);

@@ -98,9 +98,9 @@ public class ShopObject : MonoBehaviour {
 
 	public bool isVerifyPurchase(){
 		Debug.Log("VerifyPurchase");
-		// Without a plugin this returns true, since ret starts at 1. Any nonzero native value
+		// Without a plugin this returns false, since ret starts at 0. Any nonzero native value
 		// counts as verified.
-		int ret = 1;
+		int ret = 0;
 		if(shop == null) return (ret==0) ? false : true;
 		
 		ret = shop.Call<int>("isVerifyPurchase");
