@@ -219,9 +219,10 @@ public class Avatar : MonoBehaviour {
             // StemWear.name hides Stem.name, and this lambda is typed StemWear, so it reads the
             // three layer names.
             string str = part.name[0] + "," + part.name[1] + "," + part.name[2];
-            // Only outer commas are trimmed. Inner empty layers keep their commas, and all three
-            // empty gives "", so the part is skipped.
-            str = str.Trim(new char[]{','});
+            // Only trailing commas are trimmed, so each name keeps its layer's place (",t2" is layer 1
+            // alone). Inner empty layers keep their commas, and all three empty gives "", so the part
+            // is skipped.
+            str = str.TrimEnd(new char[]{','});
             if(str!=""){
                 str = "|"+ part.category + "|" + str;
             }
