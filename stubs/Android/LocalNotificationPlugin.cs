@@ -23,6 +23,7 @@ namespace jp.epics.localNotification
 
         public void Init(string gameObjectName)
         {
+            Debug.Log("LocalNotificationPlugin Init: " + gameObjectName);
             if (!listening) Engine.onFrame += Post;
             listening = true;
         }

@@ -26,6 +26,7 @@ namespace jp.epics.networkstatus
         /// <summary>The plugin sends nothing back, so the GameObject's name is not kept.</summary>
         public void Init(string gameObjectName)
         {
+            Debug.Log("NetworkStatusPlugin Init: " + gameObjectName);
         }
 
         public void Destroy()

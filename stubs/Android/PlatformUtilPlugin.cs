@@ -34,6 +34,7 @@ namespace jp.epics.unityplatformutil
 
         public void Init(string gameObjectName)
         {
+            Debug.Log("PlatformUtilPlugin Init: " + gameObjectName);
             target = gameObjectName;
             launchUrl = Environment.GetEnvironmentVariable("ANDROID_LAUNCH_URL");
             if (launchUrl == "") launchUrl = null;

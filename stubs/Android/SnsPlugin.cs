@@ -11,6 +11,7 @@ namespace jp.epics.sns
 
         public void Init(string gameObjectName)
         {
+            Debug.Log("SnsPlugin Init: " + gameObjectName);
         }
 
         public void Destroy()
