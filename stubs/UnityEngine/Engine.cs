@@ -196,13 +196,11 @@ namespace UnityEngine
 
     public static class Time
     {
-        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         public static int captureFramerate;
         public static float time { get; internal set; }
         public static int frameCount { get; internal set; }
         /// <summary>1/captureFramerate when that is set, else a 30 fps frame.</summary>
         public static float deltaTime { get { return 1f / (captureFramerate > 0 ? captureFramerate : 30); } }
-        public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
     }
 
     public static class Input
@@ -216,13 +214,11 @@ namespace UnityEngine
     }
 
     public enum LogType { Error, Assert, Warning, Log, Exception }
-    public enum RuntimePlatform { Android = 11 }
 
     public static class Application
     {
         static string dataPath;
         public static int targetFrameRate;
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
 

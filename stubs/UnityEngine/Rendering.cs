@@ -46,8 +46,6 @@ namespace UnityEngine
         T Get<T>(string key, T def) { object v; return props.TryGetValue(key, out v) ? (T)v : def; }
         public Color GetColor(string propertyName) { return Get(propertyName, HasProperty(propertyName) ? Color.white : Color.clear); }
         public void SetColor(string propertyName, Color c) { props[propertyName] = c; }
-        public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
-        public void SetFloat(string propertyName, float f) { props[propertyName] = f; }
         public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }
         public void SetTexture(string propertyName, Texture t) { props[propertyName] = t; }
         public Vector2 GetTextureOffset(string propertyName) { return Get(propertyName + "_ST.offset", Vector2.zero); }
@@ -84,7 +82,6 @@ namespace UnityEngine
             pixels = new Color[width * height];
         }
         public void SetPixel(int x, int y, Color c) { pixels[y * width + x] = c; }
-        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
         public void Apply() { }
     }
 
@@ -98,7 +95,6 @@ namespace UnityEngine
         {
             this.width = width; this.height = height; this.depth = depth; this.format = format;
         }
-        public static RenderTexture active { get { return Graphics.target; } set { Graphics.target = value; } }
     }
 
     public static class Graphics
@@ -164,7 +160,6 @@ namespace UnityEngine
         List<int[]> subMeshes = new List<int[]> { new int[0] };
         public Vector3[] vertices = new Vector3[0];
         public Vector2[] uv = new Vector2[0];
-        public Color[] colors = new Color[0];
         public int[] triangles
         {
             get { return subMeshes.SelectMany(s => s).ToArray(); }
@@ -177,7 +172,8 @@ namespace UnityEngine
         }
         public void SetTriangles(int[] tris, int submesh) { subMeshes[submesh] = tris; }
         public int[] GetTriangles(int submesh) { return subMeshes[submesh]; }
-        public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = null; }
+        public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; triangles = null; }
+        /// <summary>Bounds are worked out when read, so there is nothing to recalculate.</summary>
         public void RecalculateBounds() { }
         public Bounds bounds
         {

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : IDisposable
+    public class WWW
     {
         static readonly HttpClient client = new HttpClient();
         readonly Task task;
@@ -17,7 +17,6 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             task = Task.Run(async () =>
             {
                 try
@@ -33,11 +32,8 @@ namespace UnityEngine
             });
         }
 
-        public string url { get; private set; }
         public bool isDone { get { return task.IsCompleted; } }
         public string error { get { return isDone ? err : null; } }
-        public byte[] bytes { get { return isDone ? data : new byte[0]; } }
         public string text { get { return isDone ? Encoding.UTF8.GetString(data ?? new byte[0]) : ""; } }
-        public void Dispose() { }
     }
 }

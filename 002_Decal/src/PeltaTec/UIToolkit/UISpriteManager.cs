@@ -150,14 +150,13 @@ namespace PeltaTec.UIToolkit
     protected void updateMeshProperties()
     {
       if (vertCountChanged) {
-        vertCountChanged = false;
         _mesh.Clear();
-        _mesh.vertices  = vertices;
-        _mesh.uv        = uvs;
+      }
+      _mesh.vertices  = vertices;
+      _mesh.uv        = uvs;
+      if (vertCountChanged) {
+        vertCountChanged = false;
         _mesh.triangles = triIndices;
-      } else {
-        _mesh.vertices  = vertices;
-        _mesh.uv        = uvs;
       }
       _mesh.RecalculateBounds();
     }

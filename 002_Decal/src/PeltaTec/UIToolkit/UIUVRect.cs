@@ -46,11 +46,5 @@ namespace PeltaTec.UIToolkit
     {
       return System.HashCode.Combine(lowerLeftUV.x, lowerLeftUV.y, uvDimensions.x, uvDimensions.y);
     }
-
-    public override string ToString()
-    {
-      return string.Format("UIUVRect(lowerLeftUV: {0}, {1}, uvDimensions: {2}, {3})",
-          lowerLeftUV.x, lowerLeftUV.y, uvDimensions.x, uvDimensions.y);
-    }
   }
 }
