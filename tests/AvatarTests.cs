@@ -113,6 +113,11 @@ public class AvatarTests
     Assert.Equal("hair-l0-h2", Slot(b, "hair").mainTexture.name);
     Assert.Equal("head-l0-d2", b.faceRender.skin.material.mainTexture.name);
     Assert.Equal("acgl-l0-g1", Slot(b, "acgl").mainTexture.name);
+
+    b.deserialize(Json(@"{""head"":{""brow"":{""name"":""""},""eye"":{""name"":""""}}}"));   // a face without brow and eye
+    Engine.Frame();
+    Assert.Equal("", b.GetComponent<AvatarLoad>().GetElementName("brow", -1));
+    Assert.Equal(new[] { "mouth-l0-m1" }, Draws(b.faceRender.frameBuffer, "Quad").Select(d => d.material.mainTexture.name));
   }
 
   [Fact]

@@ -239,6 +239,11 @@ public class AvatarLoad : MonoBehaviour
     avatar.faceRender.Setup(materials);
     avatar.bodyRender.Setup(materials);
 
+    // A face decal that config names no element for is not drawn, as on a new avatar.
+    foreach (PeltaTec.Decal.Decal decal in new PeltaTec.Decal.Decal[] { avatar.faceRender.brow, avatar.faceRender.eye, avatar.faceRender.mouth })
+    {
+      decal.material.mainTexture = null;
+    }
     foreach (string[] parts in decalCategories)
     {
       string element = GetElementName(parts[0], -1);
