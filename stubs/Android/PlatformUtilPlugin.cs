@@ -222,7 +222,8 @@ namespace jp.epics.unityplatformutil
         /// <summary>The hypervisor's vendor when this machine is a virtual one, else "Android".</summary>
         public string GetEmulator()
         {
-            bool virtualMachine = File.Exists("/proc/cpuinfo") && File.ReadLines("/proc/cpuinfo").Any(l => l.StartsWith("flags") && l.Split(' ').Contains("hypervisor"));
+            bool virtualMachine = File.Exists("/proc/cpuinfo") && File.ReadLines("/proc/cpuinfo").Any(l => l.StartsWith("flags") && l.Split(' ').Contains("hypervisor"))
+                || File.Exists("/sys/hypervisor/type") || (ReadLine("/proc/device-tree/compatible") ?? "").Contains("dummy-virt");
             if (!virtualMachine) return "Android";
             string vendor = ReadLine("/sys/class/dmi/id/sys_vendor");
             return string.IsNullOrEmpty(vendor) ? "Emulator" : vendor;
