@@ -12,7 +12,7 @@ public static class Program
         camera.AddComponent<Camera>();
         camera.transform.position = new Vector3(0, 1.2f, -3);
         new GameObject("Singleton").AddComponent<Singleton>();
-        Engine.Run(args.Length > 0 ? float.Parse(args[0]) : 5f);
+        Engine.Run(args.Length > 0 ? float.Parse(args[0], System.Globalization.CultureInfo.InvariantCulture) : 5f);
         Debug.Log("Ran " + Time.frameCount + " frames" + (Engine.quitRequested ? ", quit by the game" : ""));
         Engine.Reset();
         return 0;
