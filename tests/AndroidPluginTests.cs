@@ -18,7 +18,6 @@ public class AndroidPluginTests
 	public AndroidPluginTests()
 	{
 		Engine.Reset();
-		Time.captureFramerate = 30;
 	}
 
 	List<string> Capture(Action run)
@@ -170,6 +169,15 @@ public class AndroidPluginTests
 			n.GetReachabilityStatusStop();
 			Frames(60);
 			Assert.Equal(1, errors);                             // polling ended
+			n.GetReachabilityStatusStop();                       // a Stop with no poll running
+			n.GetReachabilityStatusStart(() => errors++);
+			Frames(10);
+			n.GetReachabilityStatusStop();
+			n.GetReachabilityStatusStart(() => errors++);        // again while the old poll still waits
+			Frames(280);
+			Assert.Equal(1, errors);                             // one poller, started afresh
+			Frames(20);
+			Assert.Equal(2, errors);
 		} finally { NetworkStatusPlugin.SetAirplaneMode(false); }
 	}
 
@@ -239,6 +247,9 @@ public class AndroidPluginTests
 			n.cancelALlLocalPush();
 			n.play("bgm_title.ogg");
 			n.stop();
+			n.addLocalPush(DateTime.Now.AddHours(3), "", "Gift", "Waiting");
+			n.play("se_ok.wav");
+			n.cancelALlLocalPush();                              // a sound played in between
 		});
 		Assert.Contains("Log:LocalNotificationPlugin posted #1: Daily bonus / Come back! (sound se_ok.wav)", logs);
 		Assert.DoesNotContain(logs, l => l.Contains("posted #2"));
@@ -246,5 +257,6 @@ public class AndroidPluginTests
 		Assert.DoesNotContain("Log:LocalNotificationPlugin cleared #1", logs);
 		Assert.Contains("Log:LocalNotificationPlugin play bgm_title.ogg", logs);
 		Assert.Contains("Log:LocalNotificationPlugin stop bgm_title.ogg", logs);
+		Assert.Contains("Log:LocalNotificationPlugin cleared #3", logs);
 	}
 }

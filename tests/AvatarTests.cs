@@ -26,7 +26,6 @@ public class AvatarTests
   public AvatarTests()
   {
     Engine.Reset();
-    Time.captureFramerate = 30;
     AvatarAssets.Register();
     GameObject go = new GameObject("Main Camera");
     go.tag = "MainCamera";

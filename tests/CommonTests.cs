@@ -202,7 +202,8 @@ public class CommonTests
 		try
 		{
 			int called = 0;
-			var cache = new LoadCache("http://127.0.0.1:" + port + "/maps/hole1.dat");
+			var cache = new GameObject("Cache").AddComponent<LoadCache>();
+			cache.Load("http://127.0.0.1:" + port + "/maps/hole1.dat");
 			cache.SetCallBack(() => called++);
 			for (int i = 0; i < 300 && called == 0; i++) { Engine.Frame(); System.Threading.Thread.Sleep(10); }
 			Assert.Equal(1, called);

@@ -27,7 +27,7 @@ public class StartTests
 
 			Assert.Subset(new HashSet<string>(logs), new HashSet<string> { "PlatformUtilPlugin Init: PlatformUtilObject", "NetworkStatusPlugin Init: NetworkStatusObject",
 				"SNS Plugin", "LocalNotificationPlugin Init: LocalNotify", "LibPeltaTec Build ver 2016/0107" });
-			Assert.Equal(30, Time.captureFramerate);
+			Assert.Equal(30, Application.targetFrameRate);
 			var platform = singleton.GetComponentInChildren<PlatformUtilObject>();
 			string storage = platform.GetLocalStragePath();
 			Assert.True(Directory.Exists(storage + "maps") && Directory.Exists(storage + "gears"));

@@ -202,7 +202,6 @@ public class Common : MonoBehaviour {
 
 		// 描画パフォーマンスの改善
 		Application.targetFrameRate = 30;
-		Time.captureFramerate = 30;
 
 		// mapsのディレクトリを生成しておく
 		string lsPath = null;	//ローカルストレージアクセスプラットホーム別パス取得用

@@ -6,8 +6,8 @@ public class LoadCache : MonoBehaviour {
 	private WWW www;
 	private CallBack callBack;
 
-	// Use this for initialization
-	public LoadCache(string inURL) {
+	// Use this for initialization, on a LoadCache that AddComponent made
+	public void Load(string inURL) {
 		Debug.Log ("LoadCache");
 		www = new WWW (inURL);
 		StartCoroutine ("loadWait");

@@ -64,7 +64,6 @@ public class LocalNotify : MonoBehaviour {
 			return;
 		}
 		localNotification.Call ("play", new object[] {sound_path} );
-		key.Clear ();
 	}
 	public void stop() {
 		Debug.Log ("============== stop: " + localNotification);

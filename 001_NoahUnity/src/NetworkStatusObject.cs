@@ -63,14 +63,15 @@ public class NetworkStatusObject : MonoBehaviour {
 		reachabilityErrorCallback = callback;
 		elapsedTime = 0;
 		// Only one poller runs. The coroutine raises the flag itself, and Stop lowers it so the
-		// loop ends at its next check.
+		// loop ends at its next check; a poller still waiting for that check is stopped here.
 		if(ReachabilityStatusFlag == 0) {
-			StartCoroutine(_GetReachabilityStatus());
+			StopCoroutine("_GetReachabilityStatus");
+			StartCoroutine("_GetReachabilityStatus");
 		}
 	}
 	
 	public void GetReachabilityStatusStop() {
-		ReachabilityStatusFlag--;
+		if(ReachabilityStatusFlag > 0) ReachabilityStatusFlag--;
 	}
 
 	IEnumerator _GetReachabilityStatus() {

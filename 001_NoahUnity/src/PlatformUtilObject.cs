@@ -30,7 +30,7 @@ public class PlatformUtilObject : MonoBehaviour {
 
 	/// <summary>
 	/// Counts running battery polls. Start only launches a poll when this is zero, and Stop
-	/// decrements it.
+	/// decrements it down to zero.
 	/// </summary>
 	private int BatteryStatusFlag = 0;
 	private int currentBatteryPlug;
@@ -524,15 +524,16 @@ public class PlatformUtilObject : MonoBehaviour {
 
 
 	public void GetBatteryStatusStart(){
-		// The coroutine increments the counter itself. After more Stops than Starts the counter is
-		// negative, and Start does nothing.
+		// The coroutine increments the counter itself, and Stop lowers it no further than zero. A
+		// poll still waiting after a Stop is stopped here, so only one runs.
 		if(BatteryStatusFlag == 0){
-			StartCoroutine(_GetBatteryStatus());
+			StopCoroutine("_GetBatteryStatus");
+			StartCoroutine("_GetBatteryStatus");
 		}
 	}
 
 	public void GetBatteryStatusStop(){
-		BatteryStatusFlag--;
+		if(BatteryStatusFlag > 0) BatteryStatusFlag--;
 	}
 
 	IEnumerator _GetBatteryStatus(){

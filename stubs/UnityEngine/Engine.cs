@@ -79,7 +79,7 @@ namespace UnityEngine
             scene.Clear(); destroyQueue.Clear(); coroutines.Clear(); waits.Clear(); started.Clear();
             while (messages.TryDequeue(out _)) { }
             quitRequested = false; inFrame = false;
-            Time.time = 0; Time.frameCount = 0; Time.captureFramerate = 0;
+            Time.time = 0; Time.frameCount = 0;
             Input.keysUp.Clear();
             Resources.assets.Clear();
             Graphics.Reset();
@@ -133,8 +133,10 @@ namespace UnityEngine
             foreach (MonoBehaviour b in Live()) Invoke(b, "OnApplicationPause", paused);
         }
 
+        /// <summary>A behaviour made with new, on no game object, runs none, as in Unity.</summary>
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
         {
+            if (owner.gameObject == null) { Debug.LogError("Coroutine couldn't be started: " + owner.GetType().Name + " is on no game object"); return null; }
             Coroutine c = new Coroutine { owner = owner, methodName = name };
             c.stack.Push(routine);
             Step(c);
@@ -196,11 +198,10 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static int captureFramerate;
         public static float time { get; internal set; }
         public static int frameCount { get; internal set; }
-        /// <summary>1/captureFramerate when that is set, else a 30 fps frame.</summary>
-        public static float deltaTime { get { return 1f / (captureFramerate > 0 ? captureFramerate : 30); } }
+        /// <summary>A 30 fps frame, the rate that Common sets, so that runs stay repeatable.</summary>
+        public static float deltaTime { get { return 1f / 30; } }
     }
 
     public static class Input
