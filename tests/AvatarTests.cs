@@ -19,7 +19,7 @@ public class AvatarTests
     ""body"":{""name"":""b1"",""rgb"":[255,204,153]},
     ""wear"":{""tp"":[""t1"",""t2"",""t3""],""sh"":["""",""s1"",""s2""]},
     ""accessory"":{""acgl"":""g1""}}";
-  const string DressConfig = "hair|h2|head|d2|nose|n1|body|b1|brow|w1|eye|e1|mouth|m1|tp|t1,t2,t3|sh|,s1,s2|acgl|g1";
+  const string DressConfig = "h2|head|d2|nose|n1|body|b1|brow|w1|eye|e1|mouth|m1|tp|t1,t2,t3|sh|,s1,s2|acgl|g1";
 
   readonly Camera camera;
 
@@ -90,6 +90,11 @@ public class AvatarTests
     Assert.Equal("f01", b.GetCharacter());
     Assert.Equal("f01_body", b.bodyRender.skin.material.mainTexture.name);
     Assert.False(Avatar.Spawn("x99", Vector3.zero, Quaternion.identity).isLoaded);
+
+    RenderTexture face = b.faceRender.frameBuffer, body = b.bodyRender.frameBuffer;
+    UnityEngine.Object.Destroy(b.gameObject);
+    Engine.Frame();
+    Assert.True(face == null && body == null);                  // released with the avatar
   }
 
   [Fact]
@@ -117,6 +122,12 @@ public class AvatarTests
     Engine.Frame();
     Assert.Equal("", b.GetComponent<AvatarLoad>().GetElementName("brow", -1));
     Assert.Equal(new[] { "mouth-l0-m1" }, Draws(b.faceRender.frameBuffer, "Quad").Select(d => d.material.mainTexture.name));
+
+    Avatar c = Dressed(null);
+    c.GetComponent<AvatarLoad>().config = DressConfig;          // dressed by the loader alone
+    Engine.Frame();
+    Hashtable head = (Hashtable)c.serialize()["head"];
+    Assert.Equal(new[] { "w1", "e1" }, new[] { ((Hashtable)head["brow"])["name"], ((Hashtable)head["eye"])["name"] });
   }
 
   [Fact]
@@ -160,8 +171,11 @@ public class AvatarTests
 
     a.SetExpression(Avatar.Expression.Surprise);
     a.StandBlink(10f);                                          // neutral at once, no blink for 10 s
-    float end = Time.time + 9.9f;
+    float end = Time.time + 9f;
     closed = false;
+    while (Time.time < end) { Engine.Frame(); closed |= Offset(quads()[0]) != Cell(0); }
+    a.StandBlink(10f);                                          // again: 10 s from now
+    end = Time.time + 9.9f;
     while (Time.time < end) { Engine.Frame(); closed |= Offset(quads()[0]) != Cell(0); }
     Assert.False(closed);
     end = Time.time + 5.6f;
@@ -291,7 +305,7 @@ public class AvatarTests
     Func<string, int, string> n = loader.GetElementName;
     Assert.Equal("", loader.config);
     a.deserialize(Json(@"{""hair"":{""name"":""h1""},""head"":{""name"":""d2""},""wear"":{""tp"":[""t1"","""",""t3""]}}"));
-    Assert.Equal("hair|h1|head|d2|tp|t1,,t3", loader.config);     // pairs, hair first
+    Assert.Equal("h1|head|d2|tp|t1,,t3", loader.config);          // hair's name, then pairs
     Assert.False(a.isLoaded);                                   // applied at the next frame
     Engine.Frame();
     Assert.True(a.isLoaded);
@@ -304,7 +318,7 @@ public class AvatarTests
     Assert.Equal(new[] { "", "", "t2" }, new[] { n("hair", -1), n("tp", 0), n("tp", 1) });
     Assert.Equal("tp-l1-t2", Draws(a.bodyRender.frameBuffer, "Blit")[1].source.name);
 
-    loader.config = "h1|head|d2|tp|t1,,t3";                     // a hair element without its category reads the same
+    loader.config = "hair|h1|head|d2|tp|t1,,t3";                // hair with its category reads the same
     Engine.Frame();
     Assert.Equal(new[] { "h1", "t1", "", "t3" }, new[] { n("hair", -1), n("tp", 0), n("tp", 1), n("tp", 2) });
   }

@@ -139,7 +139,9 @@ public class Avatar : MonoBehaviour {
     }
 
     public void StandBlink(float time){
-        StartCoroutine(_StandBlink(time));
+        // A hold still running is replaced, so the new one lasts its full time and one blink resumes.
+        StopCoroutine("_StandBlink");
+        StartCoroutine("_StandBlink",time);
     }
 
     #endregion
@@ -238,8 +240,8 @@ public class Avatar : MonoBehaviour {
 
         // プリロードを作る
         string preload = "";
-        // The hair entry carries no category, so its leading "|" is removed.
-        preload += StemParse(hair).TrimStart(new char[]{'|'});
+        // The hair entry carries no category: its name alone.
+        preload += hair.name;
         preload += StemParse(head);
         preload += StemParse(head.nose);
         preload += StemParse(body);
@@ -604,6 +606,7 @@ public class Avatar : MonoBehaviour {
         // override
         public override void serialize(Hashtable list){
             // A part with no element selected writes nothing.
+            name = GetElementName(category);
             if(name!=""){
                 serializeName(list);
                 serializeColor(list);

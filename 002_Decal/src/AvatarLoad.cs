@@ -11,10 +11,10 @@ using UnityEngine;
 /// (e.g. "hair-l0-h1", "tp-l2-t3").</para>
 /// <para>"&lt;character&gt;/part-lN-element_atlas": the TexturePacker JSON of a decal part's texture; its
 /// frames are named "part-lN-element[_expression][_l|_r].png".</para>
-/// <para>config is Avatar.Preload's form: "|"-joined category|element pairs, hair first
-/// ("hair|h1|head|d2|tp|t1,,t3"), parts without an element left out; a wear element is up to three
-/// comma-separated layer names, an empty one keeping its place (",t2" is layer 1 alone). A leading
-/// hair element without its category ("h1|head|d2|...") reads the same.</para>
+/// <para>config is Avatar.Preload's form: "|"-joined category|element pairs after the hair element
+/// ("h1|head|d2|tp|t1,,t3"), parts without an element left out; a wear element is up to three
+/// comma-separated layer names, an empty one keeping its place (",t2" is layer 1 alone). Hair with
+/// its category ("hair|h1|head|d2|...") reads the same.</para>
 /// </summary>
 public class AvatarLoad : MonoBehaviour
 {

@@ -32,7 +32,9 @@ public class AvatarName : MonoBehaviour
 
     fontMat.mainTexture = textMesh.font.material.mainTexture;
 
-    MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
+    MeshRenderer meshRenderer = gameObject.GetComponent<MeshRenderer>();
+    if (meshRenderer == null)
+      meshRenderer = gameObject.AddComponent<MeshRenderer>();
     meshRenderer.material = fontMat;
     meshRenderer.castShadows = false;
     meshRenderer.receiveShadows = false;

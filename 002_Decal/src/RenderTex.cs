@@ -46,6 +46,11 @@ public abstract class RenderTex : MonoBehaviour
     dirty = 1;
   }
 
+  void OnDestroy()
+  {
+    Destroy(frameBuffer);
+  }
+
   public void Update()
   {
     if (dirty == 0) return;

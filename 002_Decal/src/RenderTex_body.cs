@@ -103,6 +103,10 @@ public class RenderTex_body : RenderTex
       // Setup drops any level-0 textures set earlier; they must be reapplied through SetLayer0.
       decals.material.mainTexture = null;
     }
+    foreach (var pair in layer12Decals)
+    {
+      Destroy(pair.Value.material);
+    }
     layer12Decals.Clear();
 
     foreach (Material mat in materials)
@@ -112,7 +116,10 @@ public class RenderTex_body : RenderTex
       {
         Debug.LogError("Shader not found:" + mat.shader.name);
       }
-      mat.shader = replacementShader;
+      else
+      {
+        mat.shader = replacementShader;
+      }
       if (!mat.HasProperty("_MainTex")) continue;
 
       object[] cmdx = Avatar.ParseName(mat.name);

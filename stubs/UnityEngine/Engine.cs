@@ -58,8 +58,12 @@ namespace UnityEngine
             foreach (MonoBehaviour b in Live()) if (started.Contains(b)) Invoke(b, "Update");
             RunCoroutines();
             foreach (MonoBehaviour b in Live()) if (started.Contains(b)) Invoke(b, "LateUpdate");
-            foreach (Object o in destroyQueue.ToArray()) DestroyNow(o);
-            destroyQueue.Clear();
+            while (destroyQueue.Count > 0)   // what an OnDestroy destroys goes too
+            {
+                Object[] queued = destroyQueue.ToArray();
+                destroyQueue.Clear();
+                foreach (Object o in queued) DestroyNow(o);
+            }
             Time.frameCount++;
             Time.time += Time.deltaTime;
             inFrame = false;

@@ -247,6 +247,7 @@ namespace UnityEngine
     }
 
     public class Font : Object { public Material material; }
+    [RequireComponent(typeof(MeshRenderer))]
     public class TextMesh : Component
     {
         public string text = "";

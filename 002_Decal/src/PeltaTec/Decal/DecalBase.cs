@@ -12,6 +12,10 @@ namespace PeltaTec.Decal
     /// while it is null.
     /// </summary>
     protected static RenderTexture renderTarget;
+    /// <summary>
+    /// The 1x1 transparent texture that SetTexture puts in place of null; made once.
+    /// </summary>
+    static Texture2D clearTexture;
 
     public static void SetRenderTarget(RenderTexture target)
     {
@@ -43,9 +47,10 @@ namespace PeltaTec.Decal
     public virtual void SetTexture(Texture t, string propertyName="_MainTex")
     {
       if (material != null) {
+        // A null texture becomes a 1x1 transparent texture, so draw() no longer skips the decal
+        // but renders nothing visible. All calls share one.
+        if (t == null) t = clearTexture;
         if (t == null) {
-          // A null texture becomes a fresh 1x1 transparent texture, so draw() no longer skips the
-          // decal but renders nothing visible. Each call allocates a new one.
           t             = new Texture2D(1, 1, TextureFormat.Alpha8, false);
           for (int y = 0; y < t.height; ++y) {
             for (int x = 0; x < t.width; ++x) {
@@ -53,6 +58,7 @@ namespace PeltaTec.Decal
             }
           }
           ((Texture2D)t).Apply();
+          clearTexture = (Texture2D)t;
         }
         material.SetTexture(propertyName, t);
       }
