@@ -96,8 +96,8 @@ public class Avatar : MonoBehaviour {
 
     public string GetCharacter(){
         Component loader = GetComponent("AvatarLoad");
-        FieldInfo property = loader.GetType().GetField("character");
-        return (string)property.GetValue(loader);
+        FieldInfo field = loader.GetType().GetField("character");
+        return (string)field.GetValue(loader);
     }
     public bool isLoaded {
         get{
@@ -200,8 +200,8 @@ public class Avatar : MonoBehaviour {
             if(dict.ContainsKey(acce.category)) acce.deserialize(dict[acce.category] as Dictionary<string,object>);
         }
         Component loader = GetComponent("AvatarLoad");
-        FieldInfo property = loader.GetType().GetField("config");
-        property.SetValue(loader,Preload());
+        FieldInfo field = loader.GetType().GetField("config");
+        field.SetValue(loader,Preload());
     }
     /// <summary>
     /// Builds the loader config as "|"-joined category/name pairs, with hair first and written as
@@ -283,8 +283,8 @@ public class Avatar : MonoBehaviour {
         // Start of the loader.
         GameObject go = (GameObject)Instantiate(res, position, rotation);
         Component loader = go.GetComponent("AvatarLoad");
-        FieldInfo loaderconfig = loader.GetType().GetField("character");
-        loaderconfig.SetValue(loader,character);
+        FieldInfo field = loader.GetType().GetField("character");
+        field.SetValue(loader,character);
         return go.GetComponent<Avatar>();
     }
     public static object[] ParseName(string name){
@@ -311,9 +311,9 @@ public class Avatar : MonoBehaviour {
         public string name{ get;set; }
         public string GetElementName(string category){
             Component loader = avatar.GetComponent("AvatarLoad");
-            MethodInfo property = loader.GetType().GetMethod("GetElementName");
+            MethodInfo method = loader.GetType().GetMethod("GetElementName");
             // -1 is the layer argument for parts that have no layers. Wear passes 0 to 2 instead.
-            string name = (string)property.Invoke(loader,new object[]{category,-1});
+            string name = (string)method.Invoke(loader,new object[]{category,-1});
             return name;
         }
         /// <summary>
@@ -492,7 +492,7 @@ public class Avatar : MonoBehaviour {
         }
     }
 
-    #region deaicl
+    #region decal
     public class StemDecal : Stem {
         public StemDecal(Avatar avatar,string category):base(avatar,category){
             // Subclasses that share one decal replace this with their own texture slot: _SubTex
@@ -532,7 +532,7 @@ public class Avatar : MonoBehaviour {
             textureDetails = dict;
             // (Expression)0 has no member name, so its ToString gives "0" and selects the neutral
             // frame just built.
-            SetExpression((Avatar.Expression)(byte)0);
+            SetExpression((Avatar.Expression)0);
         }
 
         virtual public void SetExpression(Avatar.Expression exp=0){
@@ -587,11 +587,11 @@ public class Avatar : MonoBehaviour {
                 return f;
             });
             object[] TRS = GetTRS();
-            Vector2 reslt = (Vector2)TRS[0];
+            Vector2 t = (Vector2)TRS[0];
             float r = (float)TRS[1];
             float s = (float)TRS[2];
             // Saved as [[x, y], rotation, scale].
-            list.Add("trs", new object[]{new float[] { trim(reslt[0],2), trim(reslt[1],2) }, trim(r,2), trim(s,2) } );
+            list.Add("trs", new object[]{new float[] { trim(t[0],2), trim(t[1],2) }, trim(r,2), trim(s,2) } );
         }
         protected void deserializeTRS(Dictionary<string,object> dict){
             if (dict.ContainsKey("trs")) {
@@ -815,8 +815,8 @@ public class Avatar : MonoBehaviour {
         new public string[] name{ get;set; }
         public string GetElementName(string category,int layer){
             Component loader = avatar.GetComponent("AvatarLoad");
-            MethodInfo property = loader.GetType().GetMethod("GetElementName");
-            string name = (string)property.Invoke(loader,new object[]{category,layer});
+            MethodInfo method = loader.GetType().GetMethod("GetElementName");
+            string name = (string)method.Invoke(loader,new object[]{category,layer});
             return name;
         }
 

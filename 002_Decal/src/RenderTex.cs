@@ -81,8 +81,8 @@ public abstract class RenderTex : MonoBehaviour
   {
     foreach (Material mat in materials)
     {
-      object[] cmdx = Avatar.ParseName(mat.name);
-      string part = (string)cmdx[0];
+      object[] names = Avatar.ParseName(mat.name);
+      string part = (string)names[0];
       // Only the material named materialName is redirected: its texture moves into the skin pass
       // and it then samples frameBuffer.
       if (part != materialName) continue;

@@ -70,13 +70,13 @@ public class RenderTex_body : RenderTex
   {
     base.Awake();
     // Level-0 layers start without a texture, so draw skips them until SetLayer0 provides one.
-    foreach (var pair in priority[0].Keys)
+    foreach (string part in priority[0].Keys)
     {
       DecalLayer layer = new DecalLayer();
       layer.material = new Material(layerMaterial);
       layer.material.mainTexture = null;
-      layer.priority = (int)priority[0][(string)pair];
-      layer0Decals.Add((string)pair, layer);
+      layer.priority = (int)priority[0][part];
+      layer0Decals.Add(part, layer);
     }
     if (Debug.isDebugBuild) set_materials(ref layers0, layer0Decals.Values);
   }
@@ -122,9 +122,9 @@ public class RenderTex_body : RenderTex
       }
       if (!mat.HasProperty("_MainTex")) continue;
 
-      object[] cmdx = Avatar.ParseName(mat.name);
-      string part = (string)cmdx[0];
-      int level = (int)cmdx[1];
+      object[] names = Avatar.ParseName(mat.name);
+      string part = (string)names[0];
+      int level = (int)names[1];
 
       foreach (string layer in layerNames)
       {
@@ -150,7 +150,7 @@ public class RenderTex_body : RenderTex
       {
         // If a name contains several keys, the last match in Hashtable enumeration order wins, and
         // that order is unspecified.
-        if (mat.name.Contains((string)key))
+        if (mat.name.Contains(key))
         {
           mat.renderQueue = (int)renderQueues[key];
         }

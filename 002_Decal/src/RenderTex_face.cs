@@ -65,8 +65,8 @@ public class RenderTex_face : RenderTex
 
     foreach (Material mat in materials)
     {
-      object[] cmdx = Avatar.ParseName(mat.name);
-      string part = (string)cmdx[0];
+      object[] names = Avatar.ParseName(mat.name);
+      string part = (string)names[0];
 
       // Nose materials only switch to sampling the buffer; their own texture is not taken over.
       foreach (string layer in layerNames)

@@ -43,10 +43,10 @@ public class Shadow : MonoBehaviour
     // Retried every frame until found. This needs an AvatarLoad on the parent with a private field
     // "go".
     if (pivot == null) {
-      var ctrl = transform.parent.GetComponent("AvatarLoad");
+      var loader = transform.parent.GetComponent("AvatarLoad");
       BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
-      var field = ctrl.GetType().GetField("go", flags);
-      GameObject body = (GameObject)field.GetValue(ctrl);
+      var field = loader.GetType().GetField("go", flags);
+      GameObject body = (GameObject)field.GetValue(loader);
       if (body != null) pivot = body.transform.Find(nodeName);
     }
     else
