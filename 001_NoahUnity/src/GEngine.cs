@@ -33,8 +33,8 @@ public class GEngine : MonoBehaviour {
 	/// is static.
 	/// </summary>
 	static private void Shot(object o) {
-		GEngine	egine = (GEngine)o;
-		egine.Engine.shot();
+		GEngine	engine = (GEngine)o;
+		engine.Engine.shot();
 	}
 
 	public void shot_abort() {
