@@ -85,7 +85,7 @@ public class Common : MonoBehaviour {
 	public static float shotLeftRight;
 	public static float shotDownUp;
 	public static int Gear = 0;	//クラブナンバー idx
-	public static int[] DrinkItems = new int[12]; //2012.06.08使用するドリンク/2012.04.05:12に変更
+	public static int[] DrinkItems = new int[(int)ConstData.DRINKITEMKIND.MAX]; //2012.06.08使用するドリンク/2012.04.05:12に変更
 	public static Vector3 vec3_cupPosition;
 	public static GameObject cupPinObject;
 
@@ -158,7 +158,7 @@ public class Common : MonoBehaviour {
 	public static bool holeByHoleFlag = false;
 	public static string strPageTitle;
 
-	public static ClassDef.GearInfomation[] gearData = new ClassDef.GearInfomation[14];
+	public static ClassDef.GearInfomation[] gearData = new ClassDef.GearInfomation[ConstData.INGAME_GEAR_MAX];
 	public static ClassDef.ImpactGauge currentImpactGauge = new ClassDef.ImpactGauge();
 
 	public static bool hasUnityPro = true;
@@ -259,8 +259,7 @@ public class Common : MonoBehaviour {
 
 	public static float cupBallElevation(){
 		// A fixed 0.1545 is added, so a ball level with the cup gives 0.1545, not 0.
-		float Distance = vec3_cupPosition.y - ball_LastPos.y + 0.1545f;
-		return Distance;
+		return vec3_cupPosition.y - ball_LastPos.y + 0.1545f;
 	}
 
 	public static void setCupObject(GameObject prefab, Transform p){
@@ -336,7 +335,7 @@ public class Common : MonoBehaviour {
 			// Auto power is the plane distance as a share of the last gear's carry, capped at 100.
 			// Example: 55 m is 60.15 yd, and with a 200 yd carry the power is about 30%.
 			// Left/right and up/down keep whatever they held before.
-			float yard	= Common.cupToBallPlaneDistance()*1.0936133f;
+			float yard	= Common.cupToBallPlaneDistance()*ConstData.METER2YARD;
 			float maxYard = gearData[gearData.Length-1].gearPerformance;
 			float ratioPower = yard / maxYard * 100f;
 			if(ratioPower > 100f){ratioPower = 100f;}
@@ -514,8 +513,7 @@ public class Common : MonoBehaviour {
 			int	 overIdx		 = -1;								   //オーバーしていたらどいつがいいか
 			int	 shortIdx		 = -1;								   //ショートしていたらどいつがいいか
 			bool   isWorkedCode;
-			// 1.0936133 converts metres to yards.
-			float ballDist = Common.cupToBallPlaneDistance() * 1.0936133f;			//ピンまでの距離をヤード変換
+			float ballDist = Common.cupToBallPlaneDistance() * ConstData.METER2YARD;			//ピンまでの距離をヤード変換
 
 			for (int i = 0; i < Common.gearData.Length - 1; i++) {
 				for (int j=0; j < Common.gearData[i].StatImpactMatrix.Length; j++) {

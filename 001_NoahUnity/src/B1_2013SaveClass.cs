@@ -354,8 +354,8 @@ public class ShotInfo{
 	/// nothing is used on this shot.
 	/// </summary>
 	public	ShotInfo(){
-		aItem = new int [12];
-		System.Array.Clear( aItem, 0, 12 );
+		aItem = new int [(int)ConstData.DRINKITEMKIND.MAX];
+		System.Array.Clear( aItem, 0, (int)ConstData.DRINKITEMKIND.MAX );
 	}
 	/// <summary>
 	/// Copy constructor. aItem is a new array of the source's length, so later edits to either
