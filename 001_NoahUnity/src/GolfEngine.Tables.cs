@@ -11,79 +11,79 @@ public partial class GolfEngine
 	/// fGEAR_W_ tables. PT comes last and has its own putting values. Keep this order in step with
 	/// those tables.
 	/// </summary>
-	private readonly GolfEngine.GEAR[] GEARARY = new GolfEngine.GEAR[]
+	private readonly GEAR[] GEARARY = new GEAR[]
 	{
-		GolfEngine.GEAR.W1,
-		GolfEngine.GEAR.W3,
-		GolfEngine.GEAR.W4,
-		GolfEngine.GEAR.W5,
-		GolfEngine.GEAR.W7,
-		GolfEngine.GEAR.W9,
-		GolfEngine.GEAR.U3,
-		GolfEngine.GEAR.U4,
-		GolfEngine.GEAR.U5,
-		GolfEngine.GEAR.I3,
-		GolfEngine.GEAR.I4,
-		GolfEngine.GEAR.I5,
-		GolfEngine.GEAR.I6,
-		GolfEngine.GEAR.I7,
-		GolfEngine.GEAR.I8,
-		GolfEngine.GEAR.I9,
-		GolfEngine.GEAR.PW,
-		GolfEngine.GEAR.AW,
-		GolfEngine.GEAR.SW,
-		GolfEngine.GEAR.W52,
-		GolfEngine.GEAR.W54,
-		GolfEngine.GEAR.W56,
-		GolfEngine.GEAR.W58,
-		GolfEngine.GEAR.W60,
-		GolfEngine.GEAR.PT
+		GEAR.W1,
+		GEAR.W3,
+		GEAR.W4,
+		GEAR.W5,
+		GEAR.W7,
+		GEAR.W9,
+		GEAR.U3,
+		GEAR.U4,
+		GEAR.U5,
+		GEAR.I3,
+		GEAR.I4,
+		GEAR.I5,
+		GEAR.I6,
+		GEAR.I7,
+		GEAR.I8,
+		GEAR.I9,
+		GEAR.PW,
+		GEAR.AW,
+		GEAR.SW,
+		GEAR.W52,
+		GEAR.W54,
+		GEAR.W56,
+		GEAR.W58,
+		GEAR.W60,
+		GEAR.PT
 	};
 
 	/// <summary>
 	/// Defines the 27-entry order shared by fFRIC, fVREFL and fSTAT_BOUND.
 	/// </summary>
-	private readonly GolfEngine.STAT[] STATARY = new GolfEngine.STAT[]
+	private readonly STAT[] STATARY = new STAT[]
 	{
-		GolfEngine.STAT.NO,
-		GolfEngine.STAT.CP,
-		GolfEngine.STAT.PN,
-		GolfEngine.STAT.GR,
-		GolfEngine.STAT.GE,
-		GolfEngine.STAT.FW,
-		GolfEngine.STAT.TE,
-		GolfEngine.STAT.RH,
-		GolfEngine.STAT.DR,
-		GolfEngine.STAT.BE,
-		GolfEngine.STAT.BK,
-		GolfEngine.STAT.DB,
-		GolfEngine.STAT.TR,
-		GolfEngine.STAT.TK,
-		GolfEngine.STAT.WH,
-		GolfEngine.STAT.WE,
-		GolfEngine.STAT.LD,
-		GolfEngine.STAT.BG,
-		GolfEngine.STAT.OBRH,
-		GolfEngine.STAT.OBBK,
-		GolfEngine.STAT.OBWH,
-		GolfEngine.STAT.OBLD,
-		GolfEngine.STAT.OBBG,
-		GolfEngine.STAT.OBRK,
-		GolfEngine.STAT.OVXZ,
-		GolfEngine.STAT.OVY,
-		GolfEngine.STAT.BS
+		STAT.NO,
+		STAT.CP,
+		STAT.PN,
+		STAT.GR,
+		STAT.GE,
+		STAT.FW,
+		STAT.TE,
+		STAT.RH,
+		STAT.DR,
+		STAT.BE,
+		STAT.BK,
+		STAT.DB,
+		STAT.TR,
+		STAT.TK,
+		STAT.WH,
+		STAT.WE,
+		STAT.LD,
+		STAT.BG,
+		STAT.OBRH,
+		STAT.OBBK,
+		STAT.OBWH,
+		STAT.OBLD,
+		STAT.OBBG,
+		STAT.OBRK,
+		STAT.OVXZ,
+		STAT.OVY,
+		STAT.BS
 	};
 
 	/// <summary>
 	/// A STAT left out of STATARY, or a TREE left out of TREEARY, is skipped by anything that
 	/// iterates that array.
 	/// </summary>
-	private readonly GolfEngine.TREE[] TREEARY = new GolfEngine.TREE[]
+	private readonly TREE[] TREEARY = new TREE[]
 	{
-		GolfEngine.TREE.TRUNK,
-		GolfEngine.TREE.CONE,
-		GolfEngine.TREE.CYLINDER,
-		GolfEngine.TREE.SPHERE
+		TREE.TRUNK,
+		TREE.CONE,
+		TREE.CYLINDER,
+		TREE.SPHERE
 	};
 
 	/// <summary>
@@ -8407,145 +8407,145 @@ public partial class GolfEngine
 	/// 37 ball entries, each taking four floats and an int[3]. new int[3] is {0, 0, 0}. The second
 	/// float is 0 in every entry. Entry 0 has every argument zero.
 	/// </summary>
-	private readonly GolfEngine.BallCapability[] BALL_CAPA = new GolfEngine.BallCapability[]
+	private readonly BallCapability[] BALL_CAPA = new BallCapability[]
 	{
-		new GolfEngine.BallCapability(0f, 0f, 0f, 0f, new int[3]),
-		new GolfEngine.BallCapability(0.5f, 0f, 1f, 0f, new int[]
+		new BallCapability(0f, 0f, 0f, 0f, new int[3]),
+		new BallCapability(0.5f, 0f, 1f, 0f, new int[]
 		{
 			1,
 			0,
 			0
 		}),
-		new GolfEngine.BallCapability(0f, 0f, 0f, 1f, new int[]
+		new BallCapability(0f, 0f, 0f, 1f, new int[]
 		{
 			0,
 			1,
 			1
 		}),
-		new GolfEngine.BallCapability(1f, 0f, 2f, 0f, new int[]
+		new BallCapability(1f, 0f, 2f, 0f, new int[]
 		{
 			1,
 			0,
 			0
 		}),
-		new GolfEngine.BallCapability(0f, 0f, 0f, 2f, new int[]
+		new BallCapability(0f, 0f, 0f, 2f, new int[]
 		{
 			0,
 			1,
 			1
 		}),
-		new GolfEngine.BallCapability(0.7f, 0f, 3f, 1.5f, new int[3]),
-		new GolfEngine.BallCapability(1.5f, 0f, 3f, 0f, new int[]
+		new BallCapability(0.7f, 0f, 3f, 1.5f, new int[3]),
+		new BallCapability(1.5f, 0f, 3f, 0f, new int[]
 		{
 			1,
 			0,
 			0
 		}),
-		new GolfEngine.BallCapability(2f, 0f, 4f, 0f, new int[]
+		new BallCapability(2f, 0f, 4f, 0f, new int[]
 		{
 			1,
 			0,
 			0
 		}),
-		new GolfEngine.BallCapability(0f, 0f, 0f, 3f, new int[]
+		new BallCapability(0f, 0f, 0f, 3f, new int[]
 		{
 			0,
 			1,
 			1
 		}),
-		new GolfEngine.BallCapability(0f, 0f, 0f, 4f, new int[]
+		new BallCapability(0f, 0f, 0f, 4f, new int[]
 		{
 			0,
 			1,
 			1
 		}),
-		new GolfEngine.BallCapability(0f, 0f, 3f, 0f, new int[3]),
-		new GolfEngine.BallCapability(0f, 0f, 6f, 0f, new int[3]),
-		new GolfEngine.BallCapability(0f, 0f, 9f, 0f, new int[3]),
-		new GolfEngine.BallCapability(0f, 0f, 12f, 0f, new int[3]),
-		new GolfEngine.BallCapability(1.2f, 0f, 6f, 2f, new int[3]),
-		new GolfEngine.BallCapability(1.7f, 0f, 9f, 3f, new int[3]),
-		new GolfEngine.BallCapability(2.2f, 0f, 12f, 4f, new int[3]),
-		new GolfEngine.BallCapability(2.5f, 0f, 5f, 0f, new int[]
+		new BallCapability(0f, 0f, 3f, 0f, new int[3]),
+		new BallCapability(0f, 0f, 6f, 0f, new int[3]),
+		new BallCapability(0f, 0f, 9f, 0f, new int[3]),
+		new BallCapability(0f, 0f, 12f, 0f, new int[3]),
+		new BallCapability(1.2f, 0f, 6f, 2f, new int[3]),
+		new BallCapability(1.7f, 0f, 9f, 3f, new int[3]),
+		new BallCapability(2.2f, 0f, 12f, 4f, new int[3]),
+		new BallCapability(2.5f, 0f, 5f, 0f, new int[]
 		{
 			1,
 			0,
 			0
 		}),
-		new GolfEngine.BallCapability(3f, 0f, 6f, 0f, new int[]
+		new BallCapability(3f, 0f, 6f, 0f, new int[]
 		{
 			1,
 			0,
 			0
 		}),
-		new GolfEngine.BallCapability(3.5f, 0f, 7f, 0f, new int[]
+		new BallCapability(3.5f, 0f, 7f, 0f, new int[]
 		{
 			1,
 			0,
 			0
 		}),
-		new GolfEngine.BallCapability(4f, 0f, 8f, 0f, new int[]
+		new BallCapability(4f, 0f, 8f, 0f, new int[]
 		{
 			1,
 			0,
 			0
 		}),
-		new GolfEngine.BallCapability(4.5f, 0f, 9f, 0f, new int[]
+		new BallCapability(4.5f, 0f, 9f, 0f, new int[]
 		{
 			1,
 			0,
 			0
 		}),
-		new GolfEngine.BallCapability(0f, 0f, 0f, 4.8f, new int[]
+		new BallCapability(0f, 0f, 0f, 4.8f, new int[]
 		{
 			0,
 			1,
 			1
 		}),
-		new GolfEngine.BallCapability(0f, 0f, 0f, 5.6f, new int[]
+		new BallCapability(0f, 0f, 0f, 5.6f, new int[]
 		{
 			0,
 			1,
 			1
 		}),
-		new GolfEngine.BallCapability(0f, 0f, 0f, 6.4f, new int[]
+		new BallCapability(0f, 0f, 0f, 6.4f, new int[]
 		{
 			0,
 			1,
 			1
 		}),
-		new GolfEngine.BallCapability(0f, 0f, 0f, 7.2f, new int[]
+		new BallCapability(0f, 0f, 0f, 7.2f, new int[]
 		{
 			0,
 			1,
 			1
 		}),
-		new GolfEngine.BallCapability(0f, 0f, 0f, 8f, new int[]
+		new BallCapability(0f, 0f, 0f, 8f, new int[]
 		{
 			0,
 			1,
 			1
 		}),
-		new GolfEngine.BallCapability(0f, 0f, 14.4f, 0f, new int[3]),
-		new GolfEngine.BallCapability(0f, 0f, 16.8f, 0f, new int[3]),
-		new GolfEngine.BallCapability(0f, 0f, 19.2f, 0f, new int[3]),
-		new GolfEngine.BallCapability(0f, 0f, 21.6f, 0f, new int[3]),
-		new GolfEngine.BallCapability(0f, 0f, 24f, 0f, new int[3]),
-		new GolfEngine.BallCapability(2.7f, 0f, 14.4f, 4.8f, new int[3]),
-		new GolfEngine.BallCapability(3.2f, 0f, 16.8f, 5.6f, new int[3]),
-		new GolfEngine.BallCapability(3.7f, 0f, 19.2f, 6.4f, new int[3]),
-		new GolfEngine.BallCapability(4.2f, 0f, 21.6f, 7.2f, new int[3]),
-		new GolfEngine.BallCapability(4.7f, 0f, 24f, 8f, new int[3])
+		new BallCapability(0f, 0f, 14.4f, 0f, new int[3]),
+		new BallCapability(0f, 0f, 16.8f, 0f, new int[3]),
+		new BallCapability(0f, 0f, 19.2f, 0f, new int[3]),
+		new BallCapability(0f, 0f, 21.6f, 0f, new int[3]),
+		new BallCapability(0f, 0f, 24f, 0f, new int[3]),
+		new BallCapability(2.7f, 0f, 14.4f, 4.8f, new int[3]),
+		new BallCapability(3.2f, 0f, 16.8f, 5.6f, new int[3]),
+		new BallCapability(3.7f, 0f, 19.2f, 6.4f, new int[3]),
+		new BallCapability(4.2f, 0f, 21.6f, 7.2f, new int[3]),
+		new BallCapability(4.7f, 0f, 24f, 8f, new int[3])
 	};
 
 	/// <summary>
 	/// Created together with the engine, so it is non-null from construction.
 	/// </summary>
-	private GolfEngine.PlayInfo play_info = new GolfEngine.PlayInfo();
+	private PlayInfo play_info = new PlayInfo();
 
 	/// <summary>
 	/// Starts as an empty list rather than null, so it can be counted or appended to before
 	/// anything is assigned.
 	/// </summary>
-	private List<GolfEngine.BallPos> playData = new List<GolfEngine.BallPos>();
+	private List<BallPos> playData = new List<BallPos>();
 }
