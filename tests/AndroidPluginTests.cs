@@ -10,7 +10,8 @@ using jp.epics.unityplatformutil;
 using UnityEngine;
 using Xunit;
 
-// P1 to P5: the C# objects as the game calls them, over the stand-ins of their Android plugins, frames running.
+// The platform, network, store, share and notification objects as the game calls them, over the stand-ins of
+// their Android plugins, frames running.
 public class AndroidPluginTests
 {
 	readonly List<string> logs = new List<string>();
@@ -39,7 +40,7 @@ public class AndroidPluginTests
 	}
 
 	[Fact]
-	public void P1_PlatformFactsDialogFadeBatteryClipboard()
+	public void PlatformFactsDialogFadeBatteryClipboard()
 	{
 		Environment.SetEnvironmentVariable("ANDROID_LAUNCH_URL", "noah://compe?id=7");
 		try {
@@ -89,7 +90,7 @@ public class AndroidPluginTests
 	}
 
 	[Fact]
-	public void P1_BackButtonAndMenuOpenTheQuitDialog()
+	public void BackButtonAndMenuOpenTheQuitDialog()
 	{
 		PlatformUtilObject p = Platform();
 		int back = 0;
@@ -117,7 +118,7 @@ public class AndroidPluginTests
 	}
 
 	[Fact]
-	public void P1_ProgressWaitsForAllSourcesAndTheNativeAnswer()
+	public void ProgressWaitsForAllSourcesAndTheNativeAnswer()
 	{
 		Capture(() => {
 			PlatformUtilObject p = Platform();
@@ -147,7 +148,7 @@ public class AndroidPluginTests
 	}
 
 	[Fact]
-	public void P2_NetworkReachabilityAndErrorAfterTenSecondsOffline()
+	public void NetworkReachabilityAndErrorAfterTenSecondsOffline()
 	{
 		NetworkStatusObject n = new GameObject("Network").AddComponent<NetworkStatusObject>();
 		Assert.Equal(ReachabilityStatus.NotReachable, n.GetReachability());
@@ -182,7 +183,7 @@ public class AndroidPluginTests
 	}
 
 	[Fact]
-	public void P3_StoreAnswersUnpaidUnlessTheUserPaid()
+	public void StoreAnswersUnpaidUnlessTheUserPaid()
 	{
 		ShopObject s = new GameObject("Shop").AddComponent<ShopObject>();
 		Assert.False(s.isVerifyPurchase());                     // no plugin: not verified
@@ -203,7 +204,7 @@ public class AndroidPluginTests
 	}
 
 	[Fact]
-	public void P3_EmptyItemListIsLoggedAndLeavesTheStoreOff()
+	public void EmptyItemListIsLoggedAndLeavesTheStoreOff()
 	{
 		ShopObject s = new GameObject("Shop").AddComponent<ShopObject>();
 		Capture(() => s.Init("[]"));
@@ -215,7 +216,7 @@ public class AndroidPluginTests
 	}
 
 	[Fact]
-	public void P4_ShareWithAndWithoutAnImage()
+	public void ShareWithAndWithoutAnImage()
 	{
 		string img = Path.Combine(Application.temporaryCachePath, "share.png");
 		File.WriteAllBytes(img, new byte[] { 0x89, 0x50, 0x4e, 0x47 });
@@ -234,7 +235,7 @@ public class AndroidPluginTests
 	}
 
 	[Fact]
-	public void P5_NotificationsPostWhenDueAndSoundsLog()
+	public void NotificationsPostWhenDueAndSoundsLog()
 	{
 		LocalNotify n = new GameObject("Notify").AddComponent<LocalNotify>();
 		DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).ToLocalTime();

@@ -7,7 +7,7 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-// A1 to A7 (Avatar with AvatarLoad, RenderTex_face/_body, Shadow, AvatarName), each through Avatar as the game
+// Avatar with AvatarLoad, RenderTex_face/_body, Shadow and AvatarName, each through Avatar as the game
 // calls it with frames running; then the rules they rest on: ParseName, Preload's form, the atlas frame keys.
 public class AvatarTests
 {
@@ -71,7 +71,7 @@ public class AvatarTests
   static Vector2 Offset(Graphics.DrawCall q, string slot = "_MainTex") { return q.material.GetTextureOffset(slot); }
 
   [Fact]
-  public void A1_SpawnByCharacterAndFromAPrefab()
+  public void SpawnByCharacterAndFromAPrefab()
   {
     Avatar a = Avatar.Spawn("m01", new Vector3(1f, 0f, 2f), Quaternion.identity);
     Assert.False(a.isLoaded);                                   // the body comes with the first frame
@@ -98,7 +98,7 @@ public class AvatarTests
   }
 
   [Fact]
-  public void A2_SerializeAndDeserializeRoundTrip()
+  public void SerializeAndDeserializeRoundTrip()
   {
     Avatar a = Dressed();
     Assert.Equal(DressConfig, a.GetComponent<AvatarLoad>().config);
@@ -131,7 +131,7 @@ public class AvatarTests
   }
 
   [Fact]
-  public void A3_FaceDecalsExpressionsAndBlink()
+  public void FaceDecalsExpressionsAndBlink()
   {
     Avatar a = Dressed();
     Func<List<Graphics.DrawCall>> quads = () => Draws(a.faceRender.frameBuffer, "Quad");   // eye L, R, brow L, R, mouth
@@ -184,7 +184,7 @@ public class AvatarTests
   }
 
   [Fact]
-  public void A4_BodySkinWearLayersAndColours()
+  public void BodySkinWearLayersAndColours()
   {
     Avatar a = Dressed();
     // Layer 0 (tp), then levels 1 and 2 by priority (sh before tp), then the shadows.
@@ -217,7 +217,7 @@ public class AvatarTests
   }
 
   [Fact]
-  public void A5_ShadowTurnsWithTheBodyAndFadesWithTheCamera()
+  public void ShadowTurnsWithTheBodyAndFadesWithTheCamera()
   {
     Avatar a = Dressed();
     Shadow shadow = a.GetComponentInChildren<Shadow>();
@@ -238,7 +238,7 @@ public class AvatarTests
   }
 
   [Fact]
-  public void A6_NameLabel()
+  public void NameLabel()
   {
     Avatar a = Dressed(null);
     AvatarName label = a.GetComponentInChildren<AvatarName>();
@@ -261,7 +261,7 @@ public class AvatarTests
   }
 
   [Fact]
-  public void A7_EnableLightAndShadow()
+  public void EnableLightAndShadow()
   {
     Avatar a = Dressed();
     a.SetEnable(false);
@@ -283,7 +283,7 @@ public class AvatarTests
   }
 
   [Fact]
-  public void Rule_ParseName()
+  public void ParseName()
   {
     Action<string, string, int, string> check = (name, part, level, element) =>
       Assert.Equal(new object[] { part, level, element }, AvatarLoad.ParseName(name));
@@ -298,7 +298,7 @@ public class AvatarTests
   }
 
   [Fact]
-  public void Rule_PreloadForm()
+  public void PreloadForm()
   {
     Avatar a = Dressed(null);
     AvatarLoad loader = a.GetComponent<AvatarLoad>();
@@ -324,7 +324,7 @@ public class AvatarTests
   }
 
   [Fact]
-  public void Rule_FrameKeys()
+  public void FrameKeys()
   {
     Avatar a = Dressed(null);
     Func<string, TextAsset> atlas = frames => new TextAsset("{\"frames\":{" + string.Join(",", frames.Split(' ').Select((f, i) =>

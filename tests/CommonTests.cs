@@ -6,7 +6,7 @@ using System.Text;
 using UnityEngine;
 using Xunit;
 
-// G4 to G7 (Common, ClassDef, ConstData), P7 LoadCache, P8 SocialPlatformPlugin, P10 LitThrowLog.
+// Common, ClassDef, ConstData, LoadCache, SocialPlatformPlugin and LitThrowLog.
 public class CommonTests
 {
 	static List<string> Capture(Action run)

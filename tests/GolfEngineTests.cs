@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using G = GolfEngine;
 
-// G1 course data, G2 shot, G3 test shot, and what a player sees of the golf engine.
+// Course data, the shot, the test shot, and what a player sees of the golf engine.
 public class GolfEngineTests
 {
 	const float YD = 1.0936133f;
@@ -73,7 +73,7 @@ public class GolfEngineTests
 	}
 
 	[Fact]
-	public void G1_CourseData()
+	public void CourseData()
 	{
 		var ge = Make(null);
 		Assert.False(ge.isReady());
@@ -103,7 +103,7 @@ public class GolfEngineTests
 	}
 
 	[Fact]
-	public void G2_ShotOnPoolThread()
+	public void ShotOnPoolThread()
 	{
 		var ge = Make(Fairway());
 		Assert.Null(ge.getResult());
@@ -136,7 +136,7 @@ public class GolfEngineTests
 	}
 
 	[Fact]
-	public void G3_TestShotDistances()
+	public void TestShotDistances()
 	{
 		var ge = Make(null);
 		float[] yd = new float[19];

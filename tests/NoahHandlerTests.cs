@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>P6: NoahHandler on a GameObject, the frame loop running, events sent as the SDK's native side does.</summary>
+/// <summary>NoahHandler on a GameObject, the frame loop running, events sent as the SDK's native side does.</summary>
 public class NoahHandlerTests : IDisposable
 {
 	// Each event the native side sends, with the callbacks it feeds (the name before "Callback").

@@ -4,7 +4,7 @@ using NoahUnity;
 using UnityEngine;
 using Xunit;
 
-// G8: the start as the example runs it: the first scene's camera and "Singleton", frames running.
+// The start as the example runs it: the first scene's camera and "Singleton", frames running.
 public class StartTests
 {
 	[Fact]

@@ -4,7 +4,7 @@ using PeltaTec.UIToolkit;
 using UnityEngine;
 using Xunit;
 
-// P9 sub-mesh sprites, the A3 atlas's UV rectangles and D1 decal drawing.
+// Sub-mesh sprites, the face atlas's UV rectangles and decal drawing.
 public class UIToolkitDecalTests
 {
   static Material NewMaterial(Texture texture = null)
