@@ -11,7 +11,6 @@ public class SocialPlatformPlugin : MonoBehaviour {
 		
 	}
 	public void AddAchievement(string id){
-		string str = null;
 	}
 
 	public void AddAchievementCallback(string stat){
